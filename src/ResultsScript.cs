@@ -95,7 +95,7 @@ public class ResultsScript : MonoBehaviour {
 		GUI.DrawTexture(new Rect(sw * 0.26f, sh * record_2_HeightRelative, sw * 0.4f, sh * record_1_WidthRelative), TextureRaceTime);
 		
 		// Digits 0–9 index their own textures and index 10 is the separator, so
-		// ListOfNumberTextures needs 11 entries. Minutes above 9 would index past the digits.
+		// ListOfNumberTextures needs 11 entries.
 		GUI.DrawTexture(new Rect(sw * 0.55f, sh * number_HeightRelative, sw * number_WidthRelative, sh * number_SizeHeightRelative), ListOfNumberTextures[Minutes]);
 		GUI.DrawTexture(new Rect(sw * 0.569f, sh * number_HeightRelative, sw * number_WidthRelative, sh * number_SizeHeightRelative), ListOfNumberTextures[10]);
 		GUI.DrawTexture(new Rect(sw * 0.588f, sh * number_HeightRelative, sw * number_WidthRelative, sh * number_SizeHeightRelative), ListOfNumberTextures[TensOfSeconds]);
@@ -224,6 +224,14 @@ public class ResultsScript : MonoBehaviour {
 		OnesOfSeconds = Seconds % 10;
 		OneTenthOfSeconds = (int) (RaceTimeFloat * 10);
 		OneTenthOfSeconds = OneTenthOfSeconds % 10;
+		// There is one minute digit, so ten minutes or more shows as 9:59.9.
+		if (Minutes > 9)
+		{
+			Minutes = 9;
+			TensOfSeconds = 5;
+			OnesOfSeconds = 9;
+			OneTenthOfSeconds = 9;
+		}
 		
 		// An unfinished level scores 0 stars and does not advance HighestLevelPassed.
 		if (!LapTimeManagerScript.LevelCompleted)

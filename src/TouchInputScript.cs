@@ -221,6 +221,7 @@ public class TouchInputScript : MonoBehaviour
 		{
 			// Touch flags are cleared every frame and rebuilt from the current touches, so they
 			// hold only while a finger stays down; off Android they are never set here.
+			bool WheelWasTouched = WheelTouched;
 			WheelTouched = false;
 			
 			BrakePedalTouched = false;
@@ -258,6 +259,9 @@ public class TouchInputScript : MonoBehaviour
 							// side of the wheel centre is taken from posX below. A touch straight
 							// above the centre gives 0, one straight to the right gives 90.
 							NewRotationAngleInDegrees = Vector3.Angle(new Vector3(0,1,0),new Vector3(posX,posY,0));
+							// A fresh touch starts from its own angle, so the wheel does not jump.
+							if(WheelWasTouched == false)
+								PreviousRotationAngleInDegrees = NewRotationAngleInDegrees;
 				
 							// On the right half an increase in angle turns clockwise and on the
 							// left half it turns the other way, so the delta from the last frame
@@ -272,9 +276,7 @@ public class TouchInputScript : MonoBehaviour
 							else if(RotationAngleInDegrees < -MaximumAngle)
 								RotationAngleInDegrees = -MaximumAngle;
 							
-							// The delta is taken against the last touched frame's angle; after
-							// release it is reset to the decayed value in the revert branch, so a
-							// fresh touch may start with a jump.
+							// The delta is taken against the last touched frame's angle.
 							PreviousRotationAngleInDegrees = NewRotationAngleInDegrees;
 						}
 					}

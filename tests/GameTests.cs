@@ -276,7 +276,7 @@ public class GameTests
 		var input = Find<TouchInputScript>("TouchInput");
 		Do(round[0], round[1], round[2]);
 		float turned = input.RotationAngleInDegrees;
-		Assert.InRange(turned, 112, 113);
+		Assert.Equal(90, turned, 2);
 		Assert.Equal(turned / 360, input.TurningRatio, 5);
 		Do("wait 0.02");
 		Assert.Equal(turned, Drawn("Wheel512x512")[0].Angle);
@@ -290,6 +290,10 @@ public class GameTests
 		for (int i = 23; i > 0; i--)
 			Do(round[i % 8]);
 		Assert.Equal(-360, input.RotationAngleInDegrees);
+
+		// A fresh touch off the top starts from where it lands.
+		Do("release", "wait 2", "touch 224 88");
+		Assert.InRange(input.RotationAngleInDegrees, -0.1f, 0.1f);
 	}
 
 	[Fact]
