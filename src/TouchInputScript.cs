@@ -68,8 +68,6 @@ public class TouchInputScript : MonoBehaviour
 	
 	public void OnGUI()
 	{
-		bool pressed = true;
-		
 		sw = Screen.width;
 		sh = Screen.height;
 		
@@ -103,7 +101,7 @@ public class TouchInputScript : MonoBehaviour
 		ButtonBackWidth = 0.08f;
 		ButtonBackHeight = 0.15f;
 		if(GUI.Button(new Rect(sw*0.825f,sh*0.01f,sw*ButtonBackWidth,sh*ButtonBackHeight), TextureButtonBack, StyleButtonBack))
-			if(GamePaused == pressed)
+			if(GamePaused == true)
 			{
 				Time.timeScale = DefaultTimeScale;
 				AudioListener.pause = false;
