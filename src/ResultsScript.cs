@@ -74,7 +74,7 @@ public class ResultsScript : MonoBehaviour {
         GUI.DrawTexture(new Rect(sw * (0.325f), sh * (0), sw * 0.36f, sh * 0.17f), TextureHeaderResultsImage);
 		
 		float record_1_HeightRelative = 0.26f;
-		float record_1_WidthRelative = 0.08f;
+		float record_SizeHeightRelative = 0.08f;
 		float record_1_RatingStarsSizeWidthRelative = 0.14f;
 		float record_1_RatingStarsSizeHeightRelative = 0.07f;
 		
@@ -87,12 +87,12 @@ public class ResultsScript : MonoBehaviour {
 		float number_SizeWidthRelative = 0.345f;
 		
 		// rating
-		GUI.DrawTexture(new Rect(sw * 0.26f, sh * record_1_HeightRelative, sw * 0.4f, sh * record_1_WidthRelative), TextureRating);
+		GUI.DrawTexture(new Rect(sw * 0.26f, sh * record_1_HeightRelative, sw * 0.4f, sh * record_SizeHeightRelative), TextureRating);
 		// NumberOfStars ranges from 0 to 3, so ListOfRankingStarsTextures needs four entries.
 		GUI.DrawTexture(new Rect(sw * 0.55f, sh * 0.265f, sw * record_1_RatingStarsSizeWidthRelative, sh * record_1_RatingStarsSizeHeightRelative), ListOfRankingStarsTextures[NumberOfStars]);
 		
 		// lap time 
-		GUI.DrawTexture(new Rect(sw * 0.26f, sh * record_2_HeightRelative, sw * 0.4f, sh * record_1_WidthRelative), TextureRaceTime);
+		GUI.DrawTexture(new Rect(sw * 0.26f, sh * record_2_HeightRelative, sw * 0.4f, sh * record_SizeHeightRelative), TextureRaceTime);
 		
 		// Digits 0–9 index their own textures and index 10 is the separator, so
 		// ListOfNumberTextures needs 11 entries.
@@ -104,7 +104,7 @@ public class ResultsScript : MonoBehaviour {
 		GUI.DrawTexture(new Rect(sw * 0.645f, sh * number_HeightRelative, sw * number_WidthRelative, sh * number_SizeHeightRelative), ListOfNumberTextures[OneTenthOfSeconds]);
 		
 		// delivery result
-		GUI.DrawTexture(new Rect(sw * 0.26f, sh * record_3_HeightRelative, sw * 0.4f, sh * record_1_WidthRelative), TextureDeliveryResult);
+		GUI.DrawTexture(new Rect(sw * 0.26f, sh * record_3_HeightRelative, sw * 0.4f, sh * record_SizeHeightRelative), TextureDeliveryResult);
 		GUI.DrawTexture(new Rect(sw * 0.546f, sh * 0.42f, sw * 0.4f, sh * 0.08f), ListOfResultTextures[ResultIndex]);
 		
 		// play again button
@@ -269,14 +269,12 @@ public class ResultsScript : MonoBehaviour {
 				PlayerPrefs.SetInt("HighestLevelPassed", ChosenTrackNumber);
 		}
 		
-		int ChosenTrack = PlayerPrefs.GetInt("ChosenTrack", 0);
-		
-		int NumberOfStarsAtCurrentLevel = PlayerPrefs.GetInt("NumberOfStarsAtLevel" + ChosenTrack,0);
+		int NumberOfStarsAtCurrentLevel = PlayerPrefs.GetInt("NumberOfStarsAtLevel" + ChosenTrackNumber,0);
 		
 		// Stored stars only ever rise, so a slower replay never lowers the saved best.
 		if(NumberOfStars > NumberOfStarsAtCurrentLevel)
 		{
-			PlayerPrefs.SetInt("NumberOfStarsAtLevel" + ChosenTrack, NumberOfStars);
+			PlayerPrefs.SetInt("NumberOfStarsAtLevel" + ChosenTrackNumber, NumberOfStars);
 		}
 		
 		RaceMode = PlayerPrefs.GetInt("RaceMode", 0);
