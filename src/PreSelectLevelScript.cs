@@ -101,25 +101,25 @@ public class PreSelectLevelScript : MonoBehaviour {
 		
 		 if (ShowMyAd)  
 		 {   
-	        float adWidthRelative = 0.75f;
-			float adHeightRelative = 0.25f;
+	        float adOffsetXRelative = 0.75f;
+			float adOffsetYRelative = 0.25f;
 			float buttonWidthAdRelative = 0.12f;
 			float buttonHeightAdRelative = 0.21f;
-			GUI.DrawTexture(new Rect(sw * (adWidthRelative - 0.02f), sh * (adHeightRelative - 0.13f), sw * 0.16f, sh * 0.14f), TextureAdHeaderImage);
+			GUI.DrawTexture(new Rect(sw * (adOffsetXRelative - 0.02f), sh * (adOffsetYRelative - 0.13f), sw * 0.16f, sh * 0.14f), TextureAdHeaderImage);
 			
 			// The coroutine sets the flag on entry and clears it after the wait, so only one index
 			// change runs at a time; with the default of 4 the banner advances every 4 seconds.
 			if (!CalledGetMyAdIndex)
 				StartCoroutine(GetMyAdIndex());
 			
-	        if (GUI.Button(new Rect(sw * adWidthRelative, sh * (adHeightRelative ), sw * buttonWidthAdRelative, sh * buttonHeightAdRelative), string.Empty, StyleButtonEmpty))
+	        if (GUI.Button(new Rect(sw * adOffsetXRelative, sh * (adOffsetYRelative ), sw * buttonWidthAdRelative, sh * buttonHeightAdRelative), string.Empty, StyleButtonEmpty))
 	        {
 				// ListOfMyGameAddresses and ListOfMyAdImages are indexed by the same MyAdIndex, so
 				// the two lists must stay the same length and order.
 				Application.OpenURL(ListOfMyGameAddresses[MyAdIndex]);
 			}
 			
-			Vector2 PivotPoint = new Vector2(sw * adWidthRelative + ( (sw * buttonWidthAdRelative) / 2.0f ), sh * adHeightRelative + ( ( sh * buttonHeightAdRelative) / 2.0f )  );
+			Vector2 PivotPoint = new Vector2(sw * adOffsetXRelative + ( (sw * buttonWidthAdRelative) / 2.0f ), sh * adOffsetYRelative + ( ( sh * buttonHeightAdRelative) / 2.0f )  );
 			
 			if (!CalledJiggleMyAd)
 				StartCoroutine(JiggleMyAd());
@@ -127,7 +127,7 @@ public class PreSelectLevelScript : MonoBehaviour {
 			// Rotation applies to GUI calls after this point in the frame, which is why it comes
 			// after the button and before the banner texture.
 			GUIUtility.RotateAroundPivot(RotationAngle, PivotPoint);
-			GUI.DrawTexture(new Rect(sw * adWidthRelative, sh * (adHeightRelative ), sw * buttonWidthAdRelative, sh * buttonHeightAdRelative), ListOfMyAdImages[MyAdIndex]);
+			GUI.DrawTexture(new Rect(sw * adOffsetXRelative, sh * (adOffsetYRelative ), sw * buttonWidthAdRelative, sh * buttonHeightAdRelative), ListOfMyAdImages[MyAdIndex]);
 		 }
 	}
 	
