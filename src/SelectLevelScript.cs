@@ -186,7 +186,6 @@ public class SelectLevelScript : MonoBehaviour
 		
 		AdMobAndroid.hideBanner(false);
 		
-		// RATING WINDOW PART 1
 		// serializing rate pop up data
 		
 		if (PlayerPrefs.GetInt("RateButtonIsPressed", 0) == 0)
